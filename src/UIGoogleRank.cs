@@ -1,0 +1,257 @@
+using UnityEngine;
+using System.Collections.Generic;
+using MiniJSON;
+
+/// <summary>
+/// Shows the Google Play Games leaderboard through Java methods on the current Android activity.
+/// The results come back as the cb* callbacks, which are called by name.
+/// </summary>
+public class UIGoogleRank : MonoBehaviour {
+
+	public GameObject prefabRankBar;
+	public exScrollView rankList;
+	public GameObject loadingIcon;
+	public GameObject inviteBar;
+	
+	public GameObject BestScorePanel;
+	public GameObject FBLoginPanel;
+	public GameObject FBLogoutButton;
+	public exSpriteFont bestScoreFont;
+	
+	public UILobby uilobby;
+	public Camera scrollCamera;
+
+	public GameObject gplusLoginIcon;
+	public GameObject gplusLeaderboardIcon;
+	public GameObject gplusAchievementIcon;
+	public GameObject gplusGameCenterLogo;
+	public GameObject gplusLogoutButton;
+
+	enum UIRankState
+	{
+		NOT_LOGIN,
+		LOGIN,
+		GETTING_INFO,
+		STANDBY,
+	}
+	UIRankState state;
+
+	UserProfile userProfile;
+	int loadStep;
+
+	AndroidJavaObject curActivity;
+	// Use this for initialization
+	void Awake () {
+		state = UIRankState.NOT_LOGIN;
+		userProfile = UserProfile.Instance();
+
+		FBLogoutButton.SetActive(false);
+		bestScoreFont.text = string.Format("{0:n0}",userProfile.BestScore);
+
+		AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
+		curActivity = jc.GetStatic<AndroidJavaObject> ("currentActivity");
+
+		FBLogoutButton.SetActive(false);
+		// Sign-in is checked once on Awake. Later changes arrive through cbSignin.
+		if( !curActivity.Call<bool>("isSignIn") ) {
+			gplusLoginIcon.SetActive(true);
+			gplusLeaderboardIcon.SetActive(false);
+			gplusGameCenterLogo.SetActive(false);
+			gplusAchievementIcon.SetActive(false);
+			gplusLogoutButton.SetActive(false);
+			Debug.Log("UIGoogleRank singin false");
+		} else {
+			gplusLoginIcon.SetActive(false);
+			gplusLeaderboardIcon.SetActive(true);
+			gplusGameCenterLogo.SetActive(true);
+			gplusAchievementIcon.SetActive(true);
+			gplusLogoutButton.SetActive(true);
+
+			state = UIRankState.GETTING_INFO;
+
+			BestScorePanel.SetActive(false);
+			FBLoginPanel.SetActive(false);
+		
+			// The false argument and the id string are passed to the activity unchanged. The
+			// results arrive in cbRequestTopRank.
+			curActivity.Call("loadLeaderBoard", "YOUR_LEADERBOARD_ID",false);
+			StartLoading();
+			PlayerPrefs.SetInt("google_login",1);
+			Debug.Log("UIGoogleRank singin true");
+		}
+	}
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+
+	void StartLoading()
+	{
+		loadingIcon.SetActive(true);
+	}
+	
+	void EndLoading()
+	{
+		loadingIcon.SetActive(false);
+	}
+
+	public void cbRequestTopRank(string data)
+	{
+		Debug.Log("IUGoogleRank cbRequest data "+data);
+		userProfile.rankInfoList.Clear ();
+
+		// The score buffer is read from the activity instead of from data, which is only logged.
+		AndroidJavaObject buf = curActivity.Call<AndroidJavaObject>("getLeaderboardScoreBuffer");
+		if( (buf as AndroidJavaObject) == null ) {
+			Debug.LogError("leaderboardbuffer is null");
+		}
+		else {
+			Debug.Log("RankCount "+buf.Call<int>("getCount") );
+			int count = buf.Call<int>("getCount");
+			for(int i = 0; i < count; i++) {
+				AndroidJavaObject t = buf.Call<AndroidJavaObject>("get", i);
+				string url = t.Call<string>("getScoreHolderIconImageUrl");
+				string displayname = t.Call<string>("getScoreHolderDisplayName");
+				long score = t.Call<long>("getRawScore");
+				RankInfo mi = new RankInfo();
+				// Raw scores are longs and are cast to int, so values above int.MaxValue would
+				// wrap.
+				mi.score = (int)score;
+				mi.fid = System.String.Empty;
+				mi.name = displayname;
+
+				if( url != null )
+				{
+					mi.pic_square = url;
+				}
+				else
+				{
+					mi.pic_square = null;
+				}
+				userProfile.rankInfoList.Add(mi);
+			}
+			userProfile.SortRankInfo();
+			// Asks for the player's own rank. The reply in cbRequestMe is what builds the list, so
+			// if the buffer is null the loading icon stays visible.
+			curActivity.Call("getUserRank","YOUR_LEADERBOARD_ID");
+		}
+	}
+
+	public void cbRequestMe(string data)
+	{
+		Debug.Log("cbRequestMe "+data);
+		Dictionary<string,object> dicData = Json.Deserialize(data) as Dictionary<string,object>;
+		string url = ""+dicData["imageUrl"];
+		string displayname = ""+dicData["name"];
+		// Unboxing needs the stored object to be an int. MiniJSON numbers may come back as long,
+		// and then this cast fails.
+		int score = (int)dicData["score"];
+		int rank = (int)dicData["rank"];
+		RankInfo mi = new RankInfo();
+		mi.score = score;
+		mi.fid = System.String.Empty;
+		mi.name = displayname;
+		if( url != null )
+		{
+			mi.pic_square = url;
+		}
+		else
+		{
+			mi.pic_square = null;
+		}
+		
+		if( userProfile.BestScore < mi.score )
+		{
+			userProfile.BestScore = mi.score;
+			userProfile.SaveAllData();
+		}
+
+		GameObject go = Instantiate(prefabRankBar) as GameObject;
+		RankBar bar = go.GetComponent<RankBar>();
+		// The player's own bar comes first, with style 1 and the service's rank; the sorted top
+		// list follows with ranks starting at 1.
+		bar.Init(1, rank, mi );
+		rankList.AddItem(go);
+
+		int i = 0;
+		foreach( RankInfo info in userProfile.rankInfoList )
+		{
+			GameObject go2 = Instantiate(prefabRankBar) as GameObject;
+			RankBar bar2 = go2.GetComponent<RankBar>();
+			bar2.Init(0, i+1, info );
+			rankList.AddItem(go2);
+			i++;
+		}
+		
+		state = UIRankState.STANDBY;
+		EndLoading();
+	}
+
+	public void cbSignin(string data)
+	{
+		Debug.Log("cbSignin "+data);
+		if( !curActivity.Call<bool>("isSignIn") ) {
+			gplusLoginIcon.SetActive(true);
+			gplusLeaderboardIcon.SetActive(false);
+			gplusGameCenterLogo.SetActive(false);
+			gplusAchievementIcon.SetActive(false);
+			gplusLogoutButton.SetActive(false);
+			Debug.Log("UIGoogleRank singin false");
+		} else {
+			gplusLoginIcon.SetActive(false);
+			gplusLeaderboardIcon.SetActive(true);
+			gplusGameCenterLogo.SetActive(true);
+			gplusAchievementIcon.SetActive(true);
+			gplusLogoutButton.SetActive(true);
+			
+			state = UIRankState.GETTING_INFO;
+			
+			BestScorePanel.SetActive(false);
+			FBLoginPanel.SetActive(false);
+			
+			curActivity.Call("loadLeaderBoard", "YOUR_LEADERBOARD_ID",false);
+			StartLoading();
+			Debug.Log("UIGoogleRank singin true");
+		}
+	}
+
+	public void OnBtnGooglePlusLogin()
+	{
+		curActivity.Call("launchSignIn");
+	}
+	
+	/// <summary>
+	/// Also clears the Facebook login flags, which are shared through the profile and PlayerPrefs.
+	/// </summary>
+	public void OnBtnLogout()
+	{
+		curActivity.Call("signOut");
+		rankList.RemoveItemAll();
+		userProfile.rankInfoList.Clear();
+		PlayerPrefs.SetInt("isLogin",0);
+		userProfile.IsFBLogin = false;
+		
+		BestScorePanel.SetActive(true);
+		FBLoginPanel.SetActive(true);
+
+		gplusLoginIcon.SetActive(true);
+		gplusLeaderboardIcon.SetActive(false);
+		gplusGameCenterLogo.SetActive(false);
+		gplusAchievementIcon.SetActive(false);
+	}
+	
+	public void OnBtnLeaderBoard()
+	{
+		curActivity.Call("showLeaderBoards");
+	}
+	
+	public void OnBtnAchievement()
+	{
+		curActivity.Call("showAchievements");
+	}
+}
