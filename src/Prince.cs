@@ -11,6 +11,7 @@ public class Prince : MonoBehaviour {
 
 	int _state;
 	public int state { get { return _state; } }
+	public static class STATE { public const int idle = 0, landing = 1; }
 	int jumpCount;
 	float velX;
 	float velY;

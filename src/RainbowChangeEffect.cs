@@ -11,6 +11,7 @@ public class RainbowChangeEffect : MonoBehaviour {
 	RainbowBand[] bandList = new RainbowBand[8];
 	Transform[] rainbowText = new Transform[7];
 	int state;
+	public static class STATE { public const int FADEIN = 25, RAINBOW_COLOR_CHECK = 4, FADEOUT = 5, FADEIN_FEVER = 11, FADEOUT_FEVER = 13; }
 	float alphaTime;
 	float rainbowTextTime;
 
