@@ -280,6 +280,7 @@ public class UILogin : MonoBehaviour
 
     void OnBtnTest()
     {
+        ShowLoadingPanel();
         libtest.GetUserInfo(new FacebookManager.FacebookDelegate(this.queryCBUserInfo));
     }
 

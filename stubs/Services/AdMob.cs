@@ -27,6 +27,15 @@ public static class AdMobPlugin
 
 	public static void ShowInterstitial() { calls.Add("ShowInterstitial"); }
 
+	// A fresh device: nothing asked for and no one listening.
+	public static void Reset()
+	{
+		calls.Clear();
+		FailedtoReceiveInterstitialAd = null;
+		ClosedInterstitialAd = null;
+		ReceivedAd = null;
+	}
+
 	public static void CreateBannerView(string unitId, AdSize size, bool top) { calls.Add("CreateBannerView"); }
 	public static void ShowBannerView() { calls.Add("ShowBannerView"); }
 	public static void HideBannerView() { calls.Add("HideBannerView"); }

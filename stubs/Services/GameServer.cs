@@ -1,6 +1,8 @@
 // Stand-in for the game's server (game-server.example): login.php, friend_list.php and rank.php,
 // answered in the shapes the game parses from players kept in memory by uid and fid. It listens
-// on a free port of 127.0.0.1, and Start points the game's host name at it (WWW_HOST_MAP).
+// on a free port of 127.0.0.1, and Start points the game's host name at it (WWW_HOST_MAP). The
+// stand-in Facebook friends who have the game start as players; a uid it does not know becomes a
+// new player under that uid.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -22,6 +24,8 @@ public static class GameServer
 	}
 
 	static readonly List<Player> players = new List<Player>();
+	// The requests answered, path and query, in order.
+	public static readonly List<string> requests = new List<string>();
 	static HttpListener listener;
 	static int nextUid = 2000001;
 
@@ -34,6 +38,12 @@ public static class GameServer
 		listener = new HttpListener();
 		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		listener.Start();
+		lock (players)
+		{
+			players.Add(new Player { uid = "900002", fid = "1000002", level = 7, exp = 40, gold = 1200, selectedAnimal = 2, score = 54000, animal = 2,
+				boost = new[] { 2, 0, 1, 0 }, animals = new[] { 1, 3, 2, 9, 0, 0, 0, 0 }, daily = new[] { 3, 5 } });
+			players.Add(new Player { uid = "900003", fid = "1000003", level = 4, score = 31000, animal = 1 });
+		}
 		Environment.SetEnvironmentVariable("WWW_HOST_MAP", "game-server.example=127.0.0.1:" + port);
 		HttpListener mine = listener;
 		Task.Run(() => Serve(mine));
@@ -43,7 +53,11 @@ public static class GameServer
 	{
 		if (listener != null) listener.Close();
 		listener = null;
-		lock (players) players.Clear();
+		lock (players)
+		{
+			players.Clear();
+			requests.Clear();
+		}
 	}
 
 	static void Serve(HttpListener l)
@@ -54,7 +68,11 @@ public static class GameServer
 			try { ctx = l.GetContext(); }
 			catch (Exception) { return; }
 			string body;
-			lock (players) body = Answer(ctx.Request.Url.AbsolutePath.Trim('/'), ctx.Request.QueryString);
+			lock (players)
+			{
+				requests.Add(ctx.Request.Url.PathAndQuery);
+				body = Answer(ctx.Request.Url.AbsolutePath.Trim('/'), ctx.Request.QueryString);
+			}
 			ctx.Response.StatusCode = body == null ? 404 : 200;
 			byte[] bytes = Encoding.UTF8.GetBytes(body ?? "not found");
 			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -70,7 +88,7 @@ public static class GameServer
 			Player p = cmd == "1" ? ByFid(q["fid"]) ?? ByUid(uid) : ByUid(uid);
 			if (p == null)
 			{
-				p = new Player { uid = "" + nextUid++ };
+				p = new Player { uid = uid.Length > 0 ? uid : "" + nextUid++ };
 				players.Add(p);
 			}
 			if (cmd == "1") p.fid = q["fid"];
