@@ -26,7 +26,7 @@ public static class Harness
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		UnityPlayer.Reset();
 		FB.Reset();
-		AdMobPlugin.calls.Clear();
+		AdMobPlugin.Reset();
 		Scenes.Register();
 		if (scene != null) Engine.LoadScene(scene);
 	}
