@@ -1,5 +1,4 @@
 // The lobby the host builds (issue 4): each job through its buttons, then the rules they rest on.
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
