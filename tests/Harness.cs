@@ -19,7 +19,6 @@ public static class Harness
 		{
 			t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
-		typeof(ezButton).GetField("touchedFrame", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
 		GlobalData.IsLevelup = false;
 		GlobalData.useFacebook = false;
 		GlobalData.LoadNextScene = null;

@@ -145,7 +145,8 @@ namespace UnityEngine
 			}
 		}
 
-		// Back to an empty world: every object, the persistent ones too, pending work and time.
+		// Back to an empty world: every object, the persistent ones too, pending work and time. The
+		// frame count goes on, as frames of one process do.
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) DestroyNow(go);
@@ -159,7 +160,6 @@ namespace UnityEngine
 			sceneName = null;
 			quitRequested = false;
 			exceptions.Clear();
-			frameCount = 0;
 			Time.Reset();
 			Input.EndFrame();
 		}
