@@ -95,7 +95,6 @@ public static class GameScene
 		GameCamera gameCamera = cam.gameObject.AddComponent<GameCamera>();
 		gameCamera.zPos = -10;
 		Camera uiCam = Build.Camera("UICamera", 360);
-		uiCam.depth = 1;
 
 		GameObject main = Build.Obj("Main Game");
 		MainGame game = main.AddComponent<MainGame>();

@@ -12,7 +12,7 @@ public class GameTests
 	MainGame game;
 
 	// A run of scene00: the tutorial already seen unless asked, the profile set up first.
-	MainGame Play(bool tutorialSeen = true, int testLevel = -1, Action<UserProfile> setup = null)
+	void Play(bool tutorialSeen = true, int testLevel = -1, Action<UserProfile> setup = null)
 	{
 		Harness.Start();
 		if (tutorialSeen) PlayerPrefs.SetInt("tutorial", 1);
@@ -22,10 +22,9 @@ public class GameTests
 		finally { Scenes.testLevel = -1; }
 		Host.Frames(1);
 		game = MainGame.GetInstance();
-		return game;
 	}
 
-	static BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+	static readonly BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
 	static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, All).GetValue(o); }
 
@@ -189,18 +188,13 @@ public class GameTests
 		Hop();
 		Host.Seconds(1);
 		Assert.Equal(0, game.jellyChangeType);
-		Assert.Equal(10, Count(Star.TYPE.coin, Planets.ToArray()));
+		int coins = 0;
+		foreach (Planet p in Planets) coins += p.GetStarList().FindAll(s => s.Type == Star.TYPE.coin).Count;
+		Assert.Equal(10, coins);
 
 		game.RemoveStar(Jelly(Star.TYPE.bearTicket));
 		Assert.Equal(2, game.jellyChangeType);
 		Harness.NoErrors();
-	}
-
-	static int Count(Star.TYPE type, params Planet[] planets)
-	{
-		int n = 0;
-		foreach (Planet p in planets) n += p.GetStarList().FindAll(s => s.Type == type).Count;
-		return n;
 	}
 
 	[Fact]
