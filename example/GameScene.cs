@@ -18,7 +18,7 @@ public static class GameScene
 			"item_magnet", "Bearjelly", "rainbow_0_0", "rainbow_0_1", "rainbow_0_2", "rainbow_0_3", "rainbow_0_4", "rainbow_0_5", "rainbow_0_6");
 		ui = Build.Atlas("game_ui", 64, 64, "planet0", "planet1", "planet2", "planet3", "planet4", "planet5", "planet6", "planet7",
 			"guide", "shield", "band", "black", "white", "bg", "bg_cloud", "bg_mountain", "time_back", "time_front", "time_highlight",
-			"time_redmark", "rainbow_gauge", "icon_comboplus", "icon_rebirth", "icon_comboplus_g", "icon_rebirth_g", "ability_guage",
+			"time_redMark", "rainbow_gauge", "icon_comboplus", "icon_rebirth", "icon_comboplus_g", "icon_rebirth_g", "ability_guage",
 			"btn_pause", "panel", "btn_resume", "btn_quit", "btn_close", "btn_popupcon", "btn_popupcon_price1", "btn_popupcon_price2",
 			"btn_popupcon_price3", "btn_popupcon_price4", "combo", "bonus", "break", "score_title", "gold_title");
 		digits = Build.Digits("num", 24, 32);
@@ -132,7 +132,7 @@ public static class GameScene
 		Build.Sprite("back", hud.timeGauge.transform, ui, "time_back");
 		foreach (string part in new[] { "front", "highlight", "redMark" })
 		{
-			Build.Sprite(part, hud.timeGauge.transform, ui, part == "front" ? "time_front" : part == "highlight" ? "time_highlight" : "time_redmark").anchor = exPlane.Anchor.MidLeft;
+			Build.Sprite(part, hud.timeGauge.transform, ui, "time_" + part).anchor = exPlane.Anchor.MidLeft;
 		}
 		FeverUI fever = Build.Obj("rainbowUI").AddComponent<FeverUI>();
 		fever.mainGame = game;
