@@ -1,5 +1,5 @@
 // The frame loop of the engine stand-in, which Unity's player would run: scenes the host
-// registers, Awake/OnEnable/Start/Update/OnGUI, coroutines, deferred Destroy, Instantiate.
+// registers, Awake/OnEnable/Start/Update/OnGUI, then coroutines, deferred Destroy, Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -105,12 +105,12 @@ namespace UnityEngine
 			{
 				if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "Update");
 			}
-			RunCoroutines();
 			GUI.BeginFrame();
 			foreach (MonoBehaviour mb in Behaviours())
 			{
 				if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "OnGUI");
 			}
+			RunCoroutines();
 
 			Object[] dead = toDestroy.ToArray();
 			toDestroy.Clear();
