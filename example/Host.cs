@@ -19,7 +19,7 @@ public static class Host
 				case "seconds": Seconds(F(w[1])); return string.Empty;
 				case "tap":
 					if (w.Length == 3) Tap(new Vector2(F(w[1]), F(w[2])));
-					else if (w.Length == 2) return Tap(w[1]) ? string.Empty : "no object " + w[1];
+					else if (w.Length == 2) return Tap(w[1]) ? string.Empty : w[1] + " is not on screen";
 					else Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
 					return string.Empty;
 				case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); return string.Empty;
@@ -53,11 +53,14 @@ public static class Host
 		Engine.Step();
 	}
 
+	// A tap on the named object, when it is on screen: a finger can't touch anywhere else.
 	public static bool Tap(string path)
 	{
 		GameObject go = Find(path);
 		if (go == null) return false;
-		Tap(ScreenPoint(go));
+		Vector2 p = ScreenPoint(go);
+		if (p.x < 0 || p.x > Screen.width || p.y < 0 || p.y > Screen.height) return false;
+		Tap(p);
 		return true;
 	}
 
