@@ -116,7 +116,6 @@ public static class LobbyScene
 		toLobby.Clear();
 		Build.Camera("Main Camera", 360);
 		Camera cam2 = Build.Camera("Camera2", 360);
-		cam2.depth = 1;
 		cam2.gameObject.AddComponent<viewport>();
 
 		// The top bar: level, exp gauge, gold and its two shop buttons, version.

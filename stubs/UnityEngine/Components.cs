@@ -9,8 +9,6 @@ namespace UnityEngine
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float depth;
-		public int cullingMask = -1;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
 		// The camera named "Main Camera", as the tagged main camera of the game's scenes.
@@ -50,7 +48,6 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		public bool isTrigger;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
@@ -102,12 +99,6 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string property, float value) { floats[property] = value; }
-
-		public float GetFloat(string property)
-		{
-			float v;
-			return floats.TryGetValue(property, out v) ? v : 0f;
-		}
 	}
 
 	public class Renderer : Component

@@ -215,7 +215,7 @@ namespace UnityEngine
 				else
 				{
 					if (mb.awoken && mb.enabled) Call(mb, "OnDisable");
-					StopCoroutines(mb, null);
+					StopCoroutines(mb);
 				}
 			}
 			foreach (Transform child in go.transform.children.ToArray())
@@ -346,24 +346,24 @@ namespace UnityEngine
 			return value;
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (!owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { owner = owner, routine = routine, method = method };
+			Coroutine c = new Coroutine { owner = owner, routine = routine };
 			Advance(c);
 			if (!c.done) coroutines.Add(c);
 			return c;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, string method)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in coroutines)
 			{
-				if (c.owner == owner && (method == null || c.method == method)) c.done = true;
+				if (c.owner == owner) c.done = true;
 			}
 		}
 
@@ -437,7 +437,7 @@ namespace UnityEngine
 			{
 				object result = m.Invoke(target, m.GetParameters().Length == 1 ? new[] { value } : null);
 				IEnumerator routine = result as IEnumerator;
-				if (routine != null && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, routine, m.Name);
+				if (routine != null && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, routine);
 				return result;
 			}
 			catch (TargetInvocationException e)

@@ -215,7 +215,7 @@ namespace UnityEngine
 	{
 		internal bool awoken, started;
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 
@@ -228,15 +228,11 @@ namespace UnityEngine
 				return null;
 			}
 			IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-			return Engine.StartCoroutine(this, routine, methodName);
+			return Engine.StartCoroutine(this, routine);
 		}
 
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-
 		// Calls the method after the delay, from the frame's delayed calls (after Update).
-		public void Invoke(string methodName, float time) { Engine.StartCoroutine(this, Delayed(methodName, time), null); }
+		public void Invoke(string methodName, float time) { Engine.StartCoroutine(this, Delayed(methodName, time)); }
 
 		IEnumerator Delayed(string methodName, float time)
 		{
@@ -251,7 +247,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string method;
 		internal bool done;
 		internal object wait;
 		internal int frame;

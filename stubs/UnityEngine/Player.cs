@@ -46,8 +46,6 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
-		public static string loadedLevelName { get { return Engine.sceneName; } }
-
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLoadAsync(name); }
@@ -118,13 +116,11 @@ namespace UnityEngine
 
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 
-		public static float value { get { return (float)rng.NextDouble(); } }
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 	}
 
@@ -202,8 +198,6 @@ namespace UnityEngine
 			JsonElement v;
 			return Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
 		}
-
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
 		public static void SetInt(string key, int value) { Set(key, value); }
 
