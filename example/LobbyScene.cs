@@ -90,7 +90,7 @@ public static class LobbyScene
 		bar.lv_cells = new exSprite[5];
 		for (int i = 0; i < 5; i++) bar.lv_cells[i] = Sprite("lv" + i, t, "lv_cell", 50 + 50 * i, -335);
 		bar.buy_deco = Sprite("buy_deco", t, "gold", 90, -375);
-		bar.buyNum = Build.Font("price", t, 180, -375);
+		bar.buyNum = Build.Font("price", bar.buy_deco.transform, 90, 0);
 		bar.btnBuy = Build.Button("btnBuy", t, 150, -435, bar, "OnBtnBuy", 200, 60);
 		bar.btnBuyNow = Build.Button("btnBuyNow", t, 150, -435, bar, "OnBtnBuyNow", 200, 60);
 		bar.buyNowPrice = Build.Text("cash", bar.btnBuyNow.transform, 0, 0);

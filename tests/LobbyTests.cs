@@ -1,4 +1,5 @@
-// The lobby the host builds (issue 4): each job through its buttons, then the rules they rest on.
+// The lobby the host builds: the profile, animals, boosts, gold purchases, the daily reward,
+// options, the back key and play, each through its buttons, then the rules they rest on.
 using UnityEngine;
 using Xunit;
 
@@ -93,6 +94,8 @@ public class LobbyTests
 		Assert.Equal(1, p.AnimalLevel[1]);
 		Assert.Equal("1,000", Text("goldNum"));
 		Assert.True(sheep.btnUpgrade.gameObject.activeSelf);
+		Assert.False(sheep.buyNum.gameObject.activeInHierarchy);
+		Assert.True(squirrel.buyNum.gameObject.activeInHierarchy);
 		Assert.Equal("Character purchased.", Text("SuccessBuyMsg/Text"));
 		Assert.Equal(0, Y("SuccessBuyMsg"));
 		Host.Seconds(1);

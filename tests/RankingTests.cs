@@ -1,4 +1,4 @@
-// The lobby's rankings (issue 6): Google Play Games and Facebook through the lobby the host
+// The lobby's rankings: Google Play Games and Facebook through the lobby the host
 // builds, RankBar's other forms, then the rules they rest on.
 using System.Collections.Generic;
 using UnityEngine;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public static class AdMobPlugin
 {
-	public enum AdSize { Banner, MediumRectangle, IABBanner, Leaderboard, SmartBanner }
+	public enum AdSize { Banner, MediumRectangle }
 
 	public static event Action FailedtoReceiveInterstitialAd;
 	public static event Action ClosedInterstitialAd;

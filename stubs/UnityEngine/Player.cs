@@ -65,7 +65,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
@@ -109,8 +108,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-
-		public static int seed { set { rng = new System.Random(value); } }
 
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 
