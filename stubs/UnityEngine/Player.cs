@@ -107,7 +107,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random rng = new System.Random();
+		static readonly System.Random rng = new System.Random();
 
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 
