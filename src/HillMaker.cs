@@ -107,12 +107,12 @@ public class HillMaker : MonoBehaviour
                 }                
 
                 maxHill++;
-                // hillState steps up every 12 vertices. Reaching 132 vertices in a row would index
-                // past bottom's 11 entries, so wS must stay at 130 or below.
+                // hillState steps up every 12 vertices and stays on bottom's last entry from the
+                // 132nd vertex of a row on.
                 if(maxHill == 12)
                 {
                     maxHill = 0;
-                    hillState++;
+                    hillState = Mathf.Min(hillState + 1, bottom.Length - 1);
                     Debug.Log("step " + hillState);
                     scaleX = bottom[hillState].x;
 

@@ -413,8 +413,7 @@ public class MainGame : MonoBehaviour
                     if (prince.transform.position.y < camBottom)
                     {
                         // Selected animal 6 revives instead of dying, but only when its ability is
-                        // off cooldown. Its cooldown here is the base plus the ability value,
-                        // while the airborne path in UpdateLanded subtracts it.
+                        // off cooldown. Its cooldown is the base plus the (negative) ability value.
                         if(userProfile.SelectedAnimal == 6 && abilityCoolTime == 0f)
                         {
                             Rebirth();
@@ -456,6 +455,7 @@ public class MainGame : MonoBehaviour
         startGuideCount = 0;
         prince.SetGuideLineBoost(false);
 
+        dashPosList.Clear();
         dashPosList.Add(prince.transform.position);
         float r = (planetList[1].collider as SphereCollider).radius + 0.5f;
         Vector3 pos = new Vector3(planetList[1].transform.position.x, planetList[1].transform.position.y + r, planetList[1].transform.position.z);
@@ -576,7 +576,7 @@ public class MainGame : MonoBehaviour
 
         Planet curPlanet = planetList[dashCount];
         Planet nextPlanet = planetList[dashCount + 1];
-        prince.transform.right = nextPlanet.transform.position - transform.position;
+        prince.transform.right = nextPlanet.transform.position - prince.transform.position;
 
         // The prince moves at 20 units per second toward the target. He counts as arrived within
         // 0.3 units, or as soon as he has passed it on x.
@@ -654,7 +654,7 @@ public class MainGame : MonoBehaviour
                 else if (userProfile.SelectedAnimal == 6 && abilityCoolTime == 0f)
                 {
                     Rebirth();
-                    abilityCoolTime = GlobalData.rebirthCoolTime - GlobalData.GetCurrentAbilityValue();
+                    abilityCoolTime = GlobalData.rebirthCoolTime + GlobalData.GetCurrentAbilityValue();
                     maxAbilityCoolTime = abilityCoolTime;
                     uiManger.StartAbilityCool();
                 }
@@ -1769,8 +1769,8 @@ public class MainGame : MonoBehaviour
     }
 
     /// <summary>
-    /// Restores the normal stage. The prince drops onto prevPlanet from above, the rainbow planets
-    /// and their jellies are released, and the fever collection is cleared.
+    /// Restores the normal stage. The prince drops onto prevPlanet from above, the rainbow planets,
+    /// their jellies and option items are released, and the fever collection is cleared.
     /// </summary>
     void EndFever()
     {
@@ -1813,6 +1813,10 @@ public class MainGame : MonoBehaviour
             GameObject.Destroy(planet.gameObject);
         }
         rainbowPlanetList.Clear();
+        foreach (Star star in rainbowOptionItemList)
+        {
+            star.State = Star.STATE.Dead;
+        }
 
         int i;
         for (i = 0; i < 7; i++)
@@ -2158,9 +2162,9 @@ public class MainGame : MonoBehaviour
         while (changeJellyCount > 0)
         {
             yield return null;
-            foreach (Star star in curPlanet.GetStarList())
+            foreach (Star star in curPlanet.GetStarList().ToArray())
             {
-                if (star.Type != Star.TYPE.normal && star.Type != Star.TYPE.goldjelly)
+                if (star.State == Star.STATE.Dead || (star.Type != Star.TYPE.normal && star.Type != Star.TYPE.goldjelly))
                     continue;
 
                 star.Create(jellyType);
@@ -2355,8 +2359,8 @@ public class MainGame : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes option items more than 10 units behind the prince, from the front of the list. This
-    /// relies on the list being ordered by x.
+    /// Returns option items more than 10 units behind the prince to the pool, from the front of the
+    /// list. This relies on the list being ordered by x.
     /// </summary>
     void UpdateOptionItem(List<Star> list)
     {
@@ -2366,7 +2370,7 @@ public class MainGame : MonoBehaviour
             if (star.transform.position.x < prince.transform.position.x - 10f)
             {
                 list.Remove(star);
-                GameObject.Destroy(star.gameObject);
+                star.State = Star.STATE.Dead;
             }
             else
             {

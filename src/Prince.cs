@@ -391,8 +391,7 @@ public class Prince : MonoBehaviour {
 	}
 	
 	public void Rebirth(Planet other) {
-		// An all-zero quaternion is not a valid rotation.
-		other.transform.localRotation = new Quaternion (0,0,0,0);
+		other.transform.localRotation = Quaternion.identity;
 		Vector3 dir = other.transform.position - transform.position;
 		float rad = (other.collider as SphereCollider).radius;
 		if (isGrowth)
@@ -410,7 +409,7 @@ public class Prince : MonoBehaviour {
 			guideLine.SetActive (true);
 		
 		transform.up = dir.normalized * -1;
-		transform.localRotation = new Quaternion (0,0,0,0);
+		transform.localRotation = Quaternion.identity;
 		float r = transform.localRotation.eulerAngles.z * Mathf.Deg2Rad;
 		transform.localPosition = new Vector3 (rad * -Mathf.Sin(r), rad * Mathf.Cos(r), -0.1f);
 

@@ -24,6 +24,17 @@ public class Star : MonoBehaviour {
 
 	GameObject hasEffect;
 	private float _moveTime;
+
+	// The prefab's pickup effect and hit area, which obstacles and magnets replace.
+	GameObject normalEffect;
+	float normalRadius;
+	Vector3 normalCenter;
+
+	void Awake() {
+		normalEffect = gettingEffect;
+		normalRadius = (collider as SphereCollider).radius;
+		normalCenter = (collider as SphereCollider).center;
+	}
 	
 	/// <summary>
 	/// Stepping through Initializing forces a real change into Dead, because the State setter only
@@ -35,16 +46,17 @@ public class Star : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Sets up a pooled pickup for reuse. hasEffect and _moveTime are reset first because the same
-	/// object may come back from an earlier life.
+	/// Sets up a pooled pickup for reuse. hasEffect, _moveTime, the pickup effect and the hit area
+	/// are reset first because the same object may come back from an earlier life.
 	/// </summary>
 	public void Create(TYPE gtype) {
 		_type = gtype;
         hasEffect = null;
         _moveTime = 0;
+		gettingEffect = normalEffect;
+		(collider as SphereCollider).radius = normalRadius;
+		(collider as SphereCollider).center = normalCenter;
 
-		// gettingEffect is only replaced here and for magnets, so a value loaded during fever
-		// stays for later spawns of this object.
 		if( MainGame.GetInstance().isFever ) {
 			gettingEffect = Resources.Load("eff_EatStar_C") as GameObject;	
 		}

@@ -111,5 +111,10 @@ public class CoreRulesTests
 		Assert.Equal(4, flat.vertices.Length);
 		Assert.Equal(new Vector3(-5, 0, -5), flat.vertices[0]);
 		Assert.Equal(new Vector3(0, 0, 0), flat.vertices[3]);
+
+		// Past eleven steps of twelve vertices the spacing keeps the last step's.
+		Mesh wide = HillMaker.CreatePlaneMesh("wide", 254, 1, 10, 10, true);
+		Assert.Equal(255 * 2, wide.vertices.Length);
+		Assert.Equal(-5 + 255 * 5, wide.vertices[254].x);
 	}
 }

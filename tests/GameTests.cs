@@ -259,6 +259,20 @@ public class GameTests
 		Assert.Equal("3 - 1", Text("Stage/text"));
 		Assert.True(game.score > 0);
 		Assert.Null(GameObject.Find("dash_effect"));
+
+		// A second dash in the same game flies, at most 20 units a second, to this dash's planets.
+		UserProfile.Instance().Boost[3] = 1;
+		float x = Prince.transform.position.x, step = 0;
+		int score = game.score;
+		Call(game, "BtnDash");
+		for (int i = 0; i < 900 && game.isDash; i++)
+		{
+			Host.Frames(1);
+			step = Math.Max(step, Prince.transform.position.x - x);
+			x = Prince.transform.position.x;
+		}
+		Assert.InRange(step, 0.2f, 20f / 60 + 0.01f);
+		Assert.True(game.score > score * 2);
 		Harness.NoErrors();
 	}
 
@@ -299,7 +313,7 @@ public class GameTests
 		Assert.False(game.isGameOver);
 		Assert.Contains("readyCount/num: 3", Host.Show());
 		Assert.True(Planets[0].Stop);
-		Assert.Equal(70, game.abilityCoolTime, 1);
+		Assert.Equal(50, game.abilityCoolTime, 1);
 		Host.Seconds(3.2f);
 		Assert.False(game.readyCount.activeSelf);
 		Assert.False(Planets[0].Stop);
