@@ -70,6 +70,7 @@ public class CharacterUpgradePanel : MonoBehaviour {
 
 		char_name.text = GlobalData.GetString("AnimalRealName", _selIndex);
 		currentAbility.text = "" + GlobalData.GetString("AbilityDesc", selIndex) + " " + GlobalData.GetAbilityValue(selIndex, lv);
+		currentHp.text = "" + GlobalData.GetAnimalHP(selIndex, lv);
 		for(int i=0; i<5; i++)
 		{
 			if(lv > i)

@@ -47,6 +47,7 @@ public class RankBar : MonoBehaviour {
 		this.rank = rank;
 		userName = user.name;
 		score = user.score;
+		level = user.level;
 
 		// Ranks 1 to 3 get a medal sprite lobby_rank_0 to lobby_rank_2.
 		if (rank <= 3 && rank > 0) {
@@ -66,7 +67,6 @@ public class RankBar : MonoBehaviour {
 				rankNum.transform.localScale = new Vector3(0.8f,0.8f,0.8f);
 		}
 
-		// level is never set from user here, so this shows the field's current value.
 		levelNum.text = "" + level;
 		if (user.score <= 0)
 			scoreNum.text = "NO SCORE";
@@ -76,7 +76,7 @@ public class RankBar : MonoBehaviour {
 		nameText.text = userName;
 
 		// if the person is me, the panel sign change into my panel
-		if (( !user.fid.Equals(string.Empty)) &&
+		if (( !string.IsNullOrEmpty(user.fid)) &&
 		    user.fid.Equals(UserProfile.Instance().fid)) {
 			panelType = 1;	//my panel
 		}

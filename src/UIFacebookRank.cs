@@ -199,6 +199,12 @@ public class UIFacebookRank : MonoBehaviour {
 	
 	public void queryCBUserInfo(FBResult data)
 	{
+		// A failed query is handled as a failed session: logged out, with the login panel back.
+		if( data.Error != null )
+		{
+			FacebookOpenSessionCallback(data);
+			return;
+		}
 		Dictionary<string,object> dicData = Json.Deserialize(data.Text) as Dictionary<string,object>;
 		
 		// Throws if the response is not a JSON object. Fields are read without checks, except
@@ -214,7 +220,7 @@ public class UIFacebookRank : MonoBehaviour {
 			// replaces it and is saved.
 			Dictionary<string,object> scoreDic	= (Dictionary<string,object>)scoreData[0];
 			
-			rankInfo.score = (int)scoreDic["score"];
+			rankInfo.score = System.Convert.ToInt32(scoreDic["score"]);
 
 			if( rankInfo.score > userProfile.BestScore )
 			{
@@ -273,7 +279,7 @@ public class UIFacebookRank : MonoBehaviour {
 						List<object> scoreData	= (List<object>)((Dictionary<string,object>)dic["scores"])["data"];
 						Dictionary<string,object> scoreDic	= (Dictionary<string,object>)scoreData[0];
 						
-						rankInfo.score = (int)scoreDic["score"];
+						rankInfo.score = System.Convert.ToInt32(scoreDic["score"]);
 					}
 					else
 					{

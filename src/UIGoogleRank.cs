@@ -109,6 +109,7 @@ public class UIGoogleRank : MonoBehaviour {
 		AndroidJavaObject buf = curActivity.Call<AndroidJavaObject>("getLeaderboardScoreBuffer");
 		if( (buf as AndroidJavaObject) == null ) {
 			Debug.LogError("leaderboardbuffer is null");
+			EndLoading();
 		}
 		else {
 			Debug.Log("RankCount "+buf.Call<int>("getCount") );
@@ -136,8 +137,7 @@ public class UIGoogleRank : MonoBehaviour {
 				userProfile.rankInfoList.Add(mi);
 			}
 			userProfile.SortRankInfo();
-			// Asks for the player's own rank. The reply in cbRequestMe is what builds the list, so
-			// if the buffer is null the loading icon stays visible.
+			// Asks for the player's own rank. The reply in cbRequestMe is what builds the list.
 			curActivity.Call("getUserRank","YOUR_LEADERBOARD_ID");
 		}
 	}
@@ -148,10 +148,8 @@ public class UIGoogleRank : MonoBehaviour {
 		Dictionary<string,object> dicData = Json.Deserialize(data) as Dictionary<string,object>;
 		string url = ""+dicData["imageUrl"];
 		string displayname = ""+dicData["name"];
-		// Unboxing needs the stored object to be an int. MiniJSON numbers may come back as long,
-		// and then this cast fails.
-		int score = (int)dicData["score"];
-		int rank = (int)dicData["rank"];
+		int score = System.Convert.ToInt32(dicData["score"]);
+		int rank = System.Convert.ToInt32(dicData["rank"]);
 		RankInfo mi = new RankInfo();
 		mi.score = score;
 		mi.fid = System.String.Empty;
@@ -243,6 +241,7 @@ public class UIGoogleRank : MonoBehaviour {
 		gplusLeaderboardIcon.SetActive(false);
 		gplusGameCenterLogo.SetActive(false);
 		gplusAchievementIcon.SetActive(false);
+		gplusLogoutButton.SetActive(false);
 	}
 	
 	public void OnBtnLeaderBoard()

@@ -519,7 +519,7 @@ public class UILobby : MonoBehaviour
 
 				int price = GlobalData.GetCharacterUpgradePrice( i, userProfile.AnimalLevel[i] );
 
-				if( price < userProfile.Gold )
+				if( price <= userProfile.Gold )
 				{
 					result = true;
 					break;
@@ -1485,6 +1485,8 @@ public class UILobby : MonoBehaviour
 		if( GlobalData.IsLevelup == false ) return;
 		
 		if( userProfile.Level != 3 && userProfile.Level != 5 && userProfile.Level != 7 && userProfile.Level != 9 ) return;
+
+		if( Application.platform != RuntimePlatform.Android ) return;
 
 		AndroidJavaClass javaClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject javaObject = javaClass.GetStatic<AndroidJavaObject> ("currentActivity");

@@ -158,9 +158,12 @@ public class UILogin : MonoBehaviour
             libtest.InitFacebook();
         }
 
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        curActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        curActivity.Call("InitHelper", false);
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            curActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+            curActivity.Call("InitHelper", false);
+        }
         if ( Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android )
         {
             logo_state = 9;
@@ -214,7 +217,7 @@ public class UILogin : MonoBehaviour
                 {
                     Debug.Log("InterstitialAd time over");
                     logo_state = 3;
-                    if (Application.internetReachability != NetworkReachability.NotReachable)
+                    if (Application.platform == RuntimePlatform.Android && Application.internetReachability != NetworkReachability.NotReachable)
                     {
                         ShowJalridexInhouseAd();
                     }
@@ -256,6 +259,8 @@ public class UILogin : MonoBehaviour
 
     void OnBtnLogin()
     {
+        AdMobPlugin.FailedtoReceiveInterstitialAd -= OnFailedtoReceiveInterstitialAd;
+        AdMobPlugin.ClosedInterstitialAd -= OnClosedInterstitialAd;
         GlobalData.LoadNextScene = "lobby";
         Application.LoadLevel("loading");
     }
@@ -379,17 +384,17 @@ public class UILogin : MonoBehaviour
 
             int cnt = 0;
             List<object> boosts = (List<object>)MiniJSON.Json.Deserialize((string)data["boost"]);
-            foreach (int boost_cnt in boosts)
+            foreach (object boost_cnt in boosts)
             {
-                userProfile.Boost[cnt] = boost_cnt;
+                userProfile.Boost[cnt] = System.Convert.ToInt32(boost_cnt);
                 cnt++;
             }
 
             List<object> animals = (List<object>)MiniJSON.Json.Deserialize((string)data["animals"]);
             cnt = 0;
-            foreach (int animalLevel in animals)
+            foreach (object animalLevel in animals)
             {
-                userProfile.AnimalLevel[cnt] = animalLevel;
+                userProfile.AnimalLevel[cnt] = System.Convert.ToInt32(animalLevel);
                 cnt++;
             }
 
@@ -398,6 +403,11 @@ public class UILogin : MonoBehaviour
             userProfile.DailyChallengeProgress = int.Parse("" + daily[1]);
 
             state = LoginState.success_login;
+        }
+        else
+        {
+            HideLoadingPanel();
+            state = LoginState.ready;
         }
     }
 
@@ -448,6 +458,11 @@ public class UILogin : MonoBehaviour
                 state = LoginState.get_rank_info;
             }
         }
+        else
+        {
+            HideLoadingPanel();
+            state = LoginState.ready;
+        }
     }
 
     void GetFriendList()
@@ -463,6 +478,11 @@ public class UILogin : MonoBehaviour
         if (www.error == null)
         {
             state = LoginState.get_rank_info;
+        }
+        else
+        {
+            HideLoadingPanel();
+            state = LoginState.ready;
         }
     }
 
@@ -508,6 +528,11 @@ public class UILogin : MonoBehaviour
             state = LoginState.ready_for_play;
             userProfile.SortRankInfo();
         }
+        else
+        {
+            HideLoadingPanel();
+            state = LoginState.ready;
+        }
     }
 
     void GetRankList()
@@ -550,7 +575,7 @@ public class UILogin : MonoBehaviour
         if (logo_state == 1)
         {
             logo_state = 3;
-            if (Application.internetReachability != NetworkReachability.NotReachable)
+            if (Application.platform == RuntimePlatform.Android && Application.internetReachability != NetworkReachability.NotReachable)
             {
                 ShowJalridexInhouseAd();
             }
@@ -565,7 +590,7 @@ public class UILogin : MonoBehaviour
     {
         Debug.Log("UILogin OnClosedInterstitialAd");
         logo_state = 3;
-        if (Application.internetReachability != NetworkReachability.NotReachable)
+        if (Application.platform == RuntimePlatform.Android && Application.internetReachability != NetworkReachability.NotReachable)
         {
             ShowJalridexInhouseAd();
         }

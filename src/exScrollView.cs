@@ -71,7 +71,8 @@ public class exScrollView : MonoBehaviour
 	Vector3   			scrollDelta, lastMousePos = Vector3.zero;
 	
 	/// <summary>
-	/// minPos stays 0; only AddItem raises maxPos, once content is larger than the view.
+	/// minPos stays 0; AddItem raises maxPos once content is larger than the view, and
+	/// RemoveItemAll sets it back to 0.
 	/// </summary>
 	float				minPos, maxPos;		//최소 최대의 한계점...
 	Vector3				vMinPos, vMaxPos;
@@ -275,9 +276,8 @@ public class exScrollView : MonoBehaviour
 				}
 				
 				// Dragging past the limits is not blocked; it only marks the spring to run after
-				// release.
-				if (pos < minPos || pos > maxPos)
-					isSpring			= true;
+				// release, while the list stays past them.
+				isSpring			= pos < minPos || pos > maxPos;
 				
 				scrollObj.transform.localPosition = scrollPosition;
 			}
@@ -302,7 +302,7 @@ public class exScrollView : MonoBehaviour
                     timeStamp.Clear();
                 }
             }
-			else if(touch.phase == TouchPhase.Ended)
+			else if(touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 			{
                 if(startScroll == true)
 				{
@@ -355,8 +355,7 @@ public class exScrollView : MonoBehaviour
 						pos					= -scrollPosition.x;
 					}
 					
-					if (pos < minPos || pos > maxPos)
-						isSpring			= true;
+					isSpring			= pos < minPos || pos > maxPos;
 					
 					scrollObj.transform.localPosition = scrollPosition;
                 }
@@ -395,7 +394,7 @@ public class exScrollView : MonoBehaviour
 		}
 		else
 		{
-			if (width < spr.width * itemList.Count)
+			if (width < (spr.width + Margin.x) * itemList.Count + Margin.x * 2)
 			{
 				// Example: 5 items of width 100, margin 10, view 300 give maxPos = 550 - 300 + 20
 				// = 270, reached at x = -270.
@@ -413,6 +412,8 @@ public class exScrollView : MonoBehaviour
 			Destroy(item);
 		}
 		itemList.Clear();
+		maxPos		= 0;
+		vMaxPos		= Vector3.zero;
 	}
 	
 	public void UpdateClip(GameObject item)

@@ -1,6 +1,6 @@
 // Replacement for MiniJSON, handing the parsing on to System.Text.Json: objects become
-// Dictionary<string, object>, arrays List<object>, whole numbers int when they fit (else long),
-// other numbers double; strings, bools and null as they are. Bad JSON gives null.
+// Dictionary<string, object>, arrays List<object>, whole numbers long, other numbers double;
+// strings, bools and null as they are. Bad JSON gives null.
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -36,9 +36,7 @@ namespace MiniJSON
 				case JsonValueKind.String:
 					return e.GetString();
 				case JsonValueKind.Number:
-					int i;
 					long l;
-					if (e.TryGetInt32(out i)) return i;
 					if (e.TryGetInt64(out l)) return l;
 					return e.GetDouble();
 				case JsonValueKind.True:

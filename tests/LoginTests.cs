@@ -136,6 +136,23 @@ public class LoginTests
 	}
 
 	[Fact]
+	public void ServerDownEndsTheLoadingAndLetsTheLoginBeTriedAgain()
+	{
+		Harness.Start();
+		Title(true);
+		GameServer.Stop();
+		PressFacebookTwice();
+		Assert.False(Host.Find("LoadingPanel").activeSelf);
+		Assert.Equal("ready", Text("btnFBLogin/text"));
+
+		GameServer.Start();
+		Host.Tap("btnFBLogin");
+		Host.Seconds(0.5f);
+		Assert.Equal("PLAY", Text("btnFBLogin/text"));
+		Harness.NoErrors();
+	}
+
+	[Fact]
 	public void ServerLoginReadsTheProfileAndKeepsAKnownUid()
 	{
 		Harness.Start();

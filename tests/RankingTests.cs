@@ -80,6 +80,44 @@ public class RankingTests
 		Harness.NoErrors();
 	}
 
+	static void Touch(TouchPhase phase, float y)
+	{
+		Input.SetTouch(new Vector2(900, y), phase);
+		Engine.Step();
+	}
+
+	[Fact]
+	public void RankListSpringsBackOnlyFromPastItsEnds()
+	{
+		Harness.Start();
+		foreach (string name in new[] { "Sora", "Yuna", "Dami" }) UnityPlayer.currentActivity.leaderboard.Add(new LeaderboardScore(name, 1000));
+		UILobby lobby = Load();
+		Host.Tap("BtnGoogleSignIn");
+		Host.Frames(2);
+		Assert.Equal(7, Bars(lobby).Count);
+
+		// Past the start, back inside and held still: the list stays where it is let go.
+		Transform scroll = lobby.rankList.transform.Find("scroll");
+		Touch(TouchPhase.Began, 300);
+		Touch(TouchPhase.Moved, 250);
+		for (int i = 0; i < 8; i++) Touch(TouchPhase.Moved, 400);
+		Touch(TouchPhase.Ended, 400);
+		Assert.Equal(100, scroll.localPosition.y, 2);
+		Host.Seconds(2);
+		Assert.Equal(100, scroll.localPosition.y, 2);
+
+		// Signed in again with fewer entries, all fit: a drag springs back to the start.
+		Host.Tap("BtnGoogleLogout");
+		UnityPlayer.currentActivity.leaderboard.RemoveRange(3, 3);
+		Host.Tap("BtnGoogleSignIn");
+		Host.Frames(2);
+		Assert.Equal(4, Bars(lobby).Count);
+		Host.Drag(new Vector2(900, 300), new Vector2(900, 450));
+		Host.Seconds(2);
+		Assert.Equal(0, scroll.localPosition.y);
+		Harness.NoErrors();
+	}
+
 	[Fact]
 	public void FacebookLoginListsFriendsThenTheInviteBar()
 	{
@@ -133,6 +171,12 @@ public class RankingTests
 		Assert.Equal("Guest 999 2 lobby_ranking_0 True", Row(named));
 		Assert.Equal("4", named.levelNum.text);
 		Assert.Equal("line_pic", named.pic.renderer.material.mainTexture.name);
+
+		// A ranking entry with no social id, and the level it carries.
+		RankBar info = (Object.Instantiate(prefab) as GameObject).GetComponent<RankBar>();
+		info.Init(0, 5, new RankInfo { name = "Sora", score = 800, level = 6 });
+		Assert.Equal("Sora 800 5 lobby_ranking_0 False", Row(info));
+		Assert.Equal("6", info.levelNum.text);
 		Harness.NoErrors();
 	}
 
@@ -164,6 +208,28 @@ public class RankingTests
 			"Haru 45,100 4 lobby_ranking_0 False" }, Bars(lobby).ConvertAll(Row));
 		Assert.Equal(50000, UserProfile.Instance().BestScore);
 		Assert.Equal(50000, PlayerPrefs.GetInt("BestScore"));
+		Harness.NoErrors();
+	}
+
+	[Fact]
+	public void FacebookProfileQueryFailingShowsTheLoginAgain()
+	{
+		Harness.Start();
+		GlobalData.useFacebook = true;
+		UILobby lobby = Load();
+		Host.Tap("BtnFBLogin");
+		for (int i = 0; i < 10 && !FB.IsLoggedIn; i++) Host.Frames(1);
+		Application.internetReachability = NetworkReachability.NotReachable;
+		Host.Frames(6);
+		Harness.NoErrors();
+		Assert.False(Active("loadingIcon"));
+		Assert.True(Active("FBLoginPanel"));
+		Assert.Equal(0, PlayerPrefs.GetInt("isLogin"));
+
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Host.Tap("BtnFBLogin");
+		Host.Frames(6);
+		Assert.Equal(4, lobby.rankList.GetItemList().Count);
 		Harness.NoErrors();
 	}
 
