@@ -147,7 +147,7 @@ public class MainGame : MonoBehaviour
     int dashCount;
     List<Vector3> dashPosList = new List<Vector3>();
     GameObject dashEffect;
-    GameObject dashEenrgyEff;
+    GameObject dashEnergyEff;
 
     bool isMagnetEffect;
     float magnetTime;
@@ -155,7 +155,7 @@ public class MainGame : MonoBehaviour
 
     AchievementMgr achievementMgr;
 
-    bool isTutorial;
+    bool isTutorialDone;
     bool showTutorialView;
 
     // view
@@ -212,10 +212,10 @@ public class MainGame : MonoBehaviour
 
         btnMenu.SetManualyTouch(true);
 
-        dashEffect = GameObject.Find("dash_effect").gameObject;
+        dashEffect = GameObject.Find("dash_effect");
         dashEffect.SetActive(false);
-        dashEenrgyEff = GameObject.Find("dash_energy_eff").gameObject;
-        dashEenrgyEff.SetActive(false);
+        dashEnergyEff = GameObject.Find("dash_energy_eff");
+        dashEnergyEff.SetActive(false);
 
         readyCountNumber = readyCount.GetComponentInChildren<exNumber>();
         readyCount.SetActive(false);
@@ -245,7 +245,7 @@ public class MainGame : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (isTutorial == false)
+        if (isTutorialDone == false)
         {
             if (showTutorialView == true)
             {
@@ -462,10 +462,10 @@ public class MainGame : MonoBehaviour
         dashPosList.Add(pos);
 
         dashEffect.SetActive(true);
-        dashEenrgyEff.transform.parent = prince.transform;
-        dashEenrgyEff.transform.localPosition = new Vector3(-0.6f, 0f, 0.1f);
-        dashEenrgyEff.transform.right = prince.transform.right;
-        dashEenrgyEff.SetActive(true);
+        dashEnergyEff.transform.parent = prince.transform;
+        dashEnergyEff.transform.localPosition = new Vector3(-0.6f, 0f, 0.1f);
+        dashEnergyEff.transform.right = prince.transform.right;
+        dashEnergyEff.SetActive(true);
     }
 
     /// <summary>
@@ -480,7 +480,7 @@ public class MainGame : MonoBehaviour
         prevPlanet = planetList[dashCount - 1];
 
         dashEffect.SetActive(false);
-        dashEenrgyEff.SetActive(false);
+        dashEnergyEff.SetActive(false);
 
         // planetList[0] is removed on every pass, so this always deletes the current front of the
         // list.
@@ -873,9 +873,9 @@ public class MainGame : MonoBehaviour
                 pos += prevPos;
 
                 Star star = GetNewJelly();
-                GameObject obj1 = star.gameObject;
+                GameObject itemObj = star.gameObject;
                 star.Create(type);
-                obj1.transform.position = new Vector3(pos.x, -pos.y, 0);
+                itemObj.transform.position = new Vector3(pos.x, -pos.y, 0);
                 optionItemList.Add(star);
             }
         }
@@ -978,15 +978,14 @@ public class MainGame : MonoBehaviour
         UpdateCamera(planetList[0], planetList[1]);
         gameCamera.SetCameraPosition(planetList[0].transform.position);
 
-        // The tutorial is considered done once the "tutorial" pref is 1; isTutorial true means the
-        // tutorial has already been seen.
+        // The tutorial is considered done once the "tutorial" pref is 1.
         if (PlayerPrefs.GetInt("tutorial", 0) == 0)
         {
-            isTutorial = false;
+            isTutorialDone = false;
         }
         else
         {
-            isTutorial = true;
+            isTutorialDone = true;
         }
         showTutorialView = false;
 
@@ -994,7 +993,7 @@ public class MainGame : MonoBehaviour
 
         // The dash boost is spent only when the tutorial is not shown. The dash starts 0.1 s later
         // from Update.
-        if (userProfile.Boost[3] > 0 && isTutorial == true)
+        if (userProfile.Boost[3] > 0 && isTutorialDone == true)
         {
             userProfile.Boost[3] -= 1;
             isDashStart = true;
@@ -1066,39 +1065,39 @@ public class MainGame : MonoBehaviour
     /// </summary>
     void GenerateStar(Planet curPlanet, LPEditPlanet planet, LPEditPlanet nextPlanet, Vector2 prevPos)
     {
-        float StarGap = 416;
+        float launchSpeed = 416;
         float g = 544f;
         float interval = 0.03f;
 
         Vector2 srcPos = new Vector2(planet.position.x + (planet.GetPixelRadius() + 21) * Mathf.Sin(planet.starAngle * Planet.DEG2RAD), planet.position.y + (planet.GetPixelRadius() + 21) * -Mathf.Cos(planet.starAngle * Planet.DEG2RAD));
-        float velX = StarGap * Mathf.Sin(planet.starAngle * Planet.DEG2RAD);
-        float velY = StarGap * -Mathf.Cos(planet.starAngle * Planet.DEG2RAD);
-        float velY2 = velY;
-        Vector2 startPos = srcPos;
+        float velX = launchSpeed * Mathf.Sin(planet.starAngle * Planet.DEG2RAD);
+        float velY = launchSpeed * -Mathf.Cos(planet.starAngle * Planet.DEG2RAD);
+        float arcVelY = velY;
+        Vector2 arcPos = srcPos;
         int i;
-        int color = 0;
+        int stepCount = 0;
         // The loop stops either on reaching the next planet or after 101 steps. If the arc never
-        // reaches the next planet, color ends above 100 and no jellies are made.
+        // reaches the next planet, stepCount ends above 100 and no jellies are made.
         while (true)
         {
-            startPos += new Vector2(velX * interval, velY2 * interval);
-            velY2 += g * interval;
-            color++;
-            if (nextPlanet.Contains(startPos, 21 * 2))
+            arcPos += new Vector2(velX * interval, arcVelY * interval);
+            arcVelY += g * interval;
+            stepCount++;
+            if (nextPlanet.Contains(arcPos, 21 * 2))
             {
                 break;
             }
-            if (color > 100)
+            if (stepCount > 100)
             {
                 break;
             }
         }
-        if (color < 100)
+        if (stepCount < 100)
         {
             // The jellies are centred on the middle of the flight and start on an even step.
-            // Example: color 31 gives 15, bumped to 16; then starCount 5 and starGap 2 give 16 -
+            // Example: stepCount 31 gives 15, bumped to 16; then starCount 5 and starGap 2 give 16 -
             // 2*2 = 12, plus starOffset.
-            int startIndex = color / 2;
+            int startIndex = stepCount / 2;
             if (startIndex % 2 == 1)
             {
                 startIndex++;
@@ -1109,7 +1108,7 @@ public class MainGame : MonoBehaviour
             for (i = 0; i < planet.starCount; i++)
             {
                 Vector2 pos = GetStartPosition(srcPos, velX, velY, startIndex + i * planet.starGap, interval);
-                Vector2 pos1 = pos / 50;
+                Vector2 worldPos = pos / 50;
                 Star.TYPE type = Star.TYPE.normal;
 
                 int r = UnityEngine.Random.Range(0, 100);
@@ -1145,7 +1144,7 @@ public class MainGame : MonoBehaviour
                 jellyScript.Create(type);
                 // Pixel coordinates are divided by 50 to get world units, and y is negated because
                 // level data grows downward.
-                obj.transform.position = new Vector3(pos1.x + prevPos.x, -pos1.y + -prevPos.y, 0);
+                obj.transform.position = new Vector3(worldPos.x + prevPos.x, -worldPos.y + -prevPos.y, 0);
                 obj.GetComponent<Star>().Index = generatedPlanet;
                 curPlanet.AddStar(obj.GetComponent<Star>());
             }
@@ -1303,12 +1302,12 @@ public class MainGame : MonoBehaviour
     /// Keeps two planets behind the current one. The one before those is destroyed, and its jellies
     /// are marked Dead so they return to the pool.
     /// </summary>
-    void RemoveOldPlanetNJelly(int curPlanet)
+    void RemoveOldPlanetNJelly(int curPlanetIdx)
     {
-        if (curPlanet < 2)
+        if (curPlanetIdx < 2)
             return;
 
-        Planet planet = planetList[curPlanet - 2];
+        Planet planet = planetList[curPlanetIdx - 2];
         foreach (Star star in planet.GetStarList())
         {
             if (star.State != Star.STATE.Dead)
@@ -1329,7 +1328,7 @@ public class MainGame : MonoBehaviour
     public void RemoveStar(Star star)
     {
         int planetIndex = star.Index;
-        int mutiply = 10;
+        int multiplier = 10;
 
         Planet planet = null;
 
@@ -1396,7 +1395,7 @@ public class MainGame : MonoBehaviour
         // combo to 5, and adds 50 to the bonus.
         if (star.Type == Star.TYPE.bearjelly)
         {
-            mutiply = 30;
+            multiplier = 30;
 
             MainGameSound.PlaySoundJelly();
 
@@ -1404,7 +1403,7 @@ public class MainGame : MonoBehaviour
         }
         else if(star.Type == Star.TYPE.goldjelly)
         {
-            mutiply++;
+            multiplier++;
 
             MainGameSound.PlaySoundJelly();
         }
@@ -1452,7 +1451,7 @@ public class MainGame : MonoBehaviour
                 return;
             }
 
-            score += mutiply * combo;
+            score += multiplier * combo;
             combo += 1;
 
             if (combo > achievementMgr.bestCombo)
@@ -1460,7 +1459,7 @@ public class MainGame : MonoBehaviour
                 achievementMgr.bestCombo = combo;
             }
 
-            bonusScore += mutiply * combo;
+            bonusScore += multiplier * combo;
             CheckItemStar(star);
 
             if (star.Type == Star.TYPE.normal)
@@ -1597,17 +1596,17 @@ public class MainGame : MonoBehaviour
         float height = rMax - rMin;
 
         Vector2 camPos = new Vector2((width / 2) - (curPlanet.Size / 2), rMax - height / 2 - curPlanet.transform.position.y);
-        float d = width / GlobalData.Instance().screenRatio / 2;
-        float e = height / 2;
+        float sizeForWidth = width / GlobalData.Instance().screenRatio / 2;
+        float sizeForHeight = height / 2;
 
         float size;
-        if (d > e)
+        if (sizeForWidth > sizeForHeight)
         {
-            size = d;
+            size = sizeForWidth;
         }
         else
         {
-            size = e;
+            size = sizeForHeight;
         }
         if (size < 2.5f)
         {
@@ -1830,12 +1829,12 @@ public class MainGame : MonoBehaviour
 
     /// <summary>
     /// Same placement rules as GeneratePlanet, but for rainbow data. It uses data index 10 + level
-    /// and entry type, and always uses prefabPlanet[7]. It does not update lastGeneratedPlanet, so
-    /// the normal planet sequence is not disturbed.
+    /// and the entry at entryIndex, and always uses prefabPlanet[7]. It does not update
+    /// lastGeneratedPlanet, so the normal planet sequence is not disturbed.
     /// </summary>
-    void GenerateRainbowPlanet(int level, int type, int stage)
+    void GenerateRainbowPlanet(int level, int entryIndex, int stage)
     {
-        LPEditPlanet planet = levelDataInfo.GetLevelData(10 + level)[type].planets[stage];
+        LPEditPlanet planet = levelDataInfo.GetLevelData(10 + level)[entryIndex].planets[stage];
         GameObject obj = (GameObject)GameObject.Instantiate(prefabPlanet[7]);
         Planet p = obj.GetComponent<Planet>();
 
@@ -1856,7 +1855,7 @@ public class MainGame : MonoBehaviour
 
         generatedPlanet = p.Index;
 
-        GenerateRainbowStageJelly(p, planet, levelDataInfo.GetLevelData(10 + level)[type].planets[stage + 1], prevPos);
+        GenerateRainbowStageJelly(p, planet, levelDataInfo.GetLevelData(10 + level)[entryIndex].planets[stage + 1], prevPos);
         obj.transform.localRotation = Quaternion.AngleAxis(UnityEngine.Random.Range(0, 360), Vector3.forward);
         rainbowPlanetList.Add(p);
 
@@ -1865,23 +1864,23 @@ public class MainGame : MonoBehaviour
             Vector2 basePos = new Vector2(obj.transform.position.x, -obj.transform.position.y);
             rainbowBasePosition.Add(basePos);
 
-            LevelData levelData = levelDataInfo.GetLevelData(10 + level)[type];
+            LevelData levelData = levelDataInfo.GetLevelData(10 + level)[entryIndex];
 
             foreach (LPEditOptionItem item in levelData.optionItems)
             {
-                Star.TYPE type1;
+                Star.TYPE type;
                 if (item.type)
-                    type1 = Star.TYPE.magnet;
+                    type = Star.TYPE.magnet;
                 else
-                    type1 = Star.TYPE.obstacle;
+                    type = Star.TYPE.obstacle;
 
                 pos = item.position / 50;
                 pos += prevPos;
 
                 Star star = GetNewJelly();
-                GameObject obj1 = star.gameObject;
-                star.Create(type1);
-                obj1.transform.position = new Vector3(pos.x, -pos.y, 0);
+                GameObject itemObj = star.gameObject;
+                star.Create(type);
+                itemObj.transform.position = new Vector3(pos.x, -pos.y, 0);
                 rainbowOptionItemList.Add(star);
             }
         }
@@ -1894,34 +1893,34 @@ public class MainGame : MonoBehaviour
     /// </summary>
     void GenerateRainbowStageJelly(Planet curPlanet, LPEditPlanet planet, LPEditPlanet nextPlanet, Vector2 prevPos)
     {
-        float StarGap = 416;
+        float launchSpeed = 416;
         float g = 544f;
         float interval = 0.03f;
 
         Vector2 srcPos = new Vector2(planet.position.x + (planet.GetPixelRadius() + 21) * Mathf.Sin(planet.starAngle * Planet.DEG2RAD), planet.position.y + (planet.GetPixelRadius() + 21) * -Mathf.Cos(planet.starAngle * Planet.DEG2RAD));
-        float velX = StarGap * Mathf.Sin(planet.starAngle * Planet.DEG2RAD);
-        float velY = StarGap * -Mathf.Cos(planet.starAngle * Planet.DEG2RAD);
-        float velY2 = velY;
-        Vector2 startPos = srcPos;
+        float velX = launchSpeed * Mathf.Sin(planet.starAngle * Planet.DEG2RAD);
+        float velY = launchSpeed * -Mathf.Cos(planet.starAngle * Planet.DEG2RAD);
+        float arcVelY = velY;
+        Vector2 arcPos = srcPos;
         int i;
-        int color = 0;
+        int stepCount = 0;
         while (true)
         {
-            startPos += new Vector2(velX * interval, velY2 * interval);
-            velY2 += g * interval;
-            color++;
-            if (nextPlanet.Contains(startPos, 21 * 2))
+            arcPos += new Vector2(velX * interval, arcVelY * interval);
+            arcVelY += g * interval;
+            stepCount++;
+            if (nextPlanet.Contains(arcPos, 21 * 2))
             {
                 break;
             }
-            if (color > 100)
+            if (stepCount > 100)
             {
                 break;
             }
         }
-        if (color < 100)
+        if (stepCount < 100)
         {
-            int startIndex = color / 2;
+            int startIndex = stepCount / 2;
             if (startIndex % 2 == 1)
             {
                 startIndex++;
@@ -1937,16 +1936,16 @@ public class MainGame : MonoBehaviour
             for (i = 0; i < planet.starCount; i++)
             {
                 Vector2 pos = GetStartPosition(srcPos, velX, velY, startIndex + i * planet.starGap, interval);
-                Vector2 pos1 = pos / 50;
+                Vector2 worldPos = pos / 50;
 
                 float angle = MyMath.getAngle(prevStarPos.x, prevStarPos.y, pos.x, pos.y);
 
-                pos1 = new Vector2(pos1.x + prevPos.x, -pos1.y + -prevPos.y);
+                worldPos = new Vector2(worldPos.x + prevPos.x, -worldPos.y + -prevPos.y);
                 Star jellyScript = GetNewJelly();
                 GameObject obj = jellyScript.gameObject;
 
                 jellyScript.Create(types[0]);
-                obj.transform.position = new Vector3(pos1.x, pos1.y, 0);
+                obj.transform.position = new Vector3(worldPos.x, worldPos.y, 0);
                 obj.GetComponent<Star>().Index = generatedPlanet;
                 curPlanet.AddStar(obj.GetComponent<Star>());
 
@@ -1957,7 +1956,7 @@ public class MainGame : MonoBehaviour
                 jellyScript = GetNewJelly();
                 obj = jellyScript.gameObject;
                 jellyScript.Create(types[1]);
-                obj.transform.position = new Vector3(pos1.x + dirVec.x, pos1.y + dirVec.y, 0);
+                obj.transform.position = new Vector3(worldPos.x + dirVec.x, worldPos.y + dirVec.y, 0);
                 jellyScript.Index = generatedPlanet;
                 curPlanet.AddStar(obj.GetComponent<Star>());
 
@@ -1968,7 +1967,7 @@ public class MainGame : MonoBehaviour
                 jellyScript = GetNewJelly();
                 obj = jellyScript.gameObject;
                 jellyScript.Create(types[2]);
-                obj.transform.position = new Vector3(pos1.x + dirVec.x, pos1.y + dirVec.y, 0);
+                obj.transform.position = new Vector3(worldPos.x + dirVec.x, worldPos.y + dirVec.y, 0);
                 jellyScript.Index = generatedPlanet;
                 curPlanet.AddStar(obj.GetComponent<Star>());
 
@@ -2190,7 +2189,7 @@ public class MainGame : MonoBehaviour
 
         magnetJellyList.Clear();
         Planet prePlanet = null;
-        bool b = false;
+        bool found = false;
         List<Planet> targetPlanetList;
         if (!isFever)
         {
@@ -2204,7 +2203,7 @@ public class MainGame : MonoBehaviour
         {
             if (planet.transform.position.x > magnet.transform.position.x)
             {
-                b = true;
+                found = true;
                 foreach (Star star in prePlanet.GetStarList())
                 {
                     magnetJellyList.Add(star);
@@ -2215,7 +2214,7 @@ public class MainGame : MonoBehaviour
                 prePlanet = planet;
             }
 
-            if (b == true)
+            if (found == true)
                 break;
         }
     }
@@ -2261,7 +2260,7 @@ public class MainGame : MonoBehaviour
 
             prince.Die(type);
 
-            StartCoroutine(ShowContinuewDialog());
+            StartCoroutine(ShowContinueDialog());
         }
         else
         {
@@ -2485,8 +2484,8 @@ public class MainGame : MonoBehaviour
 
     void CloseTutorial()
     {
-        tutorialPanel.gameObject.SetActive(false);
-        isTutorial = true;
+        tutorialPanel.SetActive(false);
+        isTutorialDone = true;
         PlayerPrefs.SetInt("tutorial", 1);
         showTutorialView = false;
 
@@ -2539,7 +2538,7 @@ public class MainGame : MonoBehaviour
         return false;
     }
 
-    IEnumerator ShowContinuewDialog()
+    IEnumerator ShowContinueDialog()
     {
         isContinue = true;
         yield return new WaitForSeconds(1f);
