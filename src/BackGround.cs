@@ -32,29 +32,29 @@ public class BackGround : MonoBehaviour {
 		{
 			float locX;
 			float resultX;
-			float hieghtY = -600;
+			float startX = -600;
 			
 			locX = gameCamera.position.x*layer1_speed;
-			resultX = hieghtY - (locX % layer1_width);
+			resultX = startX - (locX % layer1_width);
 			layer1[0].localPosition = new Vector3(resultX, -160, -7);
 			layer1[1].localPosition = new Vector3(resultX+layer1_width, -160, -7.1f);
 			
 			locX = gameCamera.position.x*layer2_speed;
-			resultX = hieghtY - (locX % layer2_width);
+			resultX = startX - (locX % layer2_width);
 			layer2[0].localPosition = new Vector3(resultX, -160, -3);
 			layer2[1].localPosition = new Vector3(resultX+layer2_width, -160, -3);
 
 			if(layer3.Length > 0)
 			{
 				locX = gameCamera.position.x*layer3_speed;
-				resultX = hieghtY - (locX % layer3_width);
+				resultX = startX - (locX % layer3_width);
 				layer3[0].localPosition = new Vector3(resultX, -160, -2);
 				layer3[1].localPosition = new Vector3(resultX+layer3_width, -160, -2);
 			}
 			//cloud;
 			cloudPos += cloud_speed * Time.deltaTime;
 			locX = gameCamera.position.x+cloudPos;
-			resultX = hieghtY - (locX % cloud_width);
+			resultX = startX - (locX % cloud_width);
 			clouds[0].localPosition = new Vector3(resultX, -160, -2.9f);
 			clouds[1].localPosition = new Vector3(resultX+cloud_width, -160, -2.9f);
 		}

@@ -10,7 +10,7 @@ public class FeverUI : MonoBehaviour
 	public exSprite rainbowGaugeBar;
 
 	exSprite[] sprFever = new exSprite[9];
-	float spading = 0;
+	float offsetX = 0;
 
 	/// <summary>
 	/// Each entry is the x offset for the next sprite, so sprite 0 sits at 0 and sprite i at
@@ -30,8 +30,8 @@ public class FeverUI : MonoBehaviour
 			sprFever[i].anchor = exSprite.Anchor.BotLeft;
 			go.layer = 8;
 			go.transform.parent = transform;
-			go.transform.localPosition = new Vector3(spading,1,-0.1f);
-			spading = pos[i];
+			go.transform.localPosition = new Vector3(offsetX,1,-0.1f);
+			offsetX = pos[i];
 			
 			go.SetActive(false);
 		}

@@ -44,7 +44,7 @@ public class GameCamera : MonoBehaviour
             Vector3 pos = prince.transform.parent.position;
             Planet p = prince.transform.parent.GetComponent<Planet>();
             // On a cloud planet the position holds still, but the zoom below keeps easing.
-            if(p.state != (int)Planet.STATE.CLOUD)
+            if(p.state != Planet.STATE.CLOUD)
             {
                 Vector3 targetPos = new Vector3(Mathf.SmoothDamp(transform.position.x, pos.x+offset.x, ref velocity.x, smoothTime),
                     Mathf.SmoothDamp(transform.position.y, pos.y+offset.y, ref velocity.y, smoothTime),zPos);

@@ -38,7 +38,7 @@ public class GlobalData : MonoBehaviour {
 
     public static int underTime = 10;
     public static int crashDamage = 20;
-    public static int ingoreBreakeCoolTime = 60;
+    public static int ignoreBreakCoolTime = 60;
     public static int rebirthCoolTime = 60;
 
     public static int animalCount = 8;
@@ -408,16 +408,16 @@ public class GlobalData : MonoBehaviour {
 
     public static void LoadLocalText()
     {
-        TextAsset dir;
+        TextAsset textAsset;
 
         string _fileName = string.Empty;
         SystemLanguage lan = GetLanguage();
         _fileName = "local_" + GetLocalCode();
         // Expects a Resources text file named "local_" plus the code, holding a JSON object whose
         // values are arrays.
-        dir = Resources.Load(_fileName) as TextAsset;
+        textAsset = Resources.Load(_fileName) as TextAsset;
 
-        stringDic = MiniJSON.Json.Deserialize(dir.ToString()) as Dictionary<string,object>;
+        stringDic = MiniJSON.Json.Deserialize(textAsset.ToString()) as Dictionary<string,object>;
     }
 
     public static string GetString(string name, int line)

@@ -136,13 +136,13 @@ public class HillMaker : MonoBehaviour
             for (int x = 0; x < wS; x++) 
             {
                 // Two triangles per cell, using row-major indices and the same winding for both.
-                triangles[(int)triIndex + 0] = y * pS_W + x;
-                triangles[(int)triIndex + 1] = (y + 1) * pS_W + x;
-                triangles[(int)triIndex + 2] = y * pS_W + x + 1;
+                triangles[triIndex + 0] = y * pS_W + x;
+                triangles[triIndex + 1] = (y + 1) * pS_W + x;
+                triangles[triIndex + 2] = y * pS_W + x + 1;
 
-                triangles[(int)triIndex + 3] = (y + 1) * pS_W + x;
-                triangles[(int)triIndex + 4] = (y + 1) * pS_W + x + 1;
-                triangles[(int)triIndex + 5] = y * pS_W + x + 1;
+                triangles[triIndex + 3] = (y + 1) * pS_W + x;
+                triangles[triIndex + 4] = (y + 1) * pS_W + x + 1;
+                triangles[triIndex + 5] = y * pS_W + x + 1;
 
                 triIndex+=6;
             }

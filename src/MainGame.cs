@@ -695,7 +695,7 @@ public class MainGame : MonoBehaviour
             // breaking it.
             if (userProfile.SelectedAnimal == 4 && abilityCoolTime == 0f)
             {
-                abilityCoolTime = GlobalData.ingoreBreakeCoolTime + GlobalData.GetCurrentAbilityValue();
+                abilityCoolTime = GlobalData.ignoreBreakCoolTime + GlobalData.GetCurrentAbilityValue();
                 maxAbilityCoolTime = abilityCoolTime;
                 uiManger.StartAbilityCool();
             }

@@ -22,12 +22,12 @@ public class Prince : MonoBehaviour {
 
 	bool boostGuideLine;
 	bool isGrowth;
-	bool _puase;
+	bool _pause;
 	public bool Pause { 
-		get { return _puase; } 
+		get { return _pause; } 
 		set {
-			_puase = value;
-			if( _puase ) {
+			_pause = value;
+			if( _pause ) {
 				if( state == 1 ) tailEffect.Pause();
 				GetComponentInChildren<exSpriteAnimation> ().Pause ();
 			}
@@ -202,7 +202,7 @@ public class Prince : MonoBehaviour {
 				radius += radiusDelta;
 				if( (planet.transform.position - transform.position).magnitude < radius ) {
 					LandedPlanet( planet.gameObject );
-					if(planet.state == 1) {
+					if(planet.state == Planet.STATE.empty) {
 						planet.StartDropping();
 					}
 					CreateFootStepEffect();

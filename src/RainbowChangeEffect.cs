@@ -6,9 +6,9 @@ public class RainbowChangeEffect : MonoBehaviour {
 	public GameObject prefabRainbowBand;
 	public exAtlas atlas;
 	/// <summary>
-	/// Sized 8 to match BandCount, and rainbowText's 7 to match the lettering sprite count.
+	/// Sized by BandCount, and rainbowText by the 7 lettering sprites.
 	/// </summary>
-	RainbowBand[] bandList = new RainbowBand[8];
+	RainbowBand[] bandList = new RainbowBand[BandCount];
 	Transform[] rainbowText = new Transform[7];
 	int state;
 	public static class STATE { public const int FADEIN = 25, RAINBOW_COLOR_CHECK = 4, FADEOUT = 5, FADEIN_FEVER = 11, FADEOUT_FEVER = 13; }
@@ -106,7 +106,7 @@ public class RainbowChangeEffect : MonoBehaviour {
 				rainbowText[i].GetComponent<exSprite>().color = new Color(1,1,1,alpha);
 			}
 			if (alphaTime <= 0f) {
-				EndEffeect ();
+				EndEffect ();
 			}
 			else if (alphaTime <= 0.3f) {
 				// States 4 and 5 only mark fade progress for GetState callers; all three run the
@@ -128,7 +128,7 @@ public class RainbowChangeEffect : MonoBehaviour {
 			alphaTime -= Time.deltaTime * 2;
 			blackPanel.color = new Color(1,1,1,alphaTime);
 			if (alphaTime <= 0f) {
-				EndEffeect ();
+				EndEffect ();
 			}
 			else if (alphaTime <= 0.7f) {
 				state = 13; 
@@ -160,7 +160,7 @@ public class RainbowChangeEffect : MonoBehaviour {
 			alphaTime = 1f;
 		}
 	}
-	public void EndEffeect () {
+	public void EndEffect () {
 		state = 0;
 		foreach (RainbowBand band in bandList) {
 			band.gameObject.SetActive(false);

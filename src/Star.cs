@@ -22,7 +22,7 @@ public class Star : MonoBehaviour {
 	public TYPE _type;
 	public int rainbowIndex;
 
-	GameObject hasEffect;
+	GameObject addedEffect;
 	private float _moveTime;
 
 	// The prefab's pickup effect and hit area, which obstacles and magnets replace.
@@ -46,12 +46,12 @@ public class Star : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Sets up a pooled pickup for reuse. hasEffect, _moveTime, the pickup effect and the hit area
+	/// Sets up a pooled pickup for reuse. addedEffect, _moveTime, the pickup effect and the hit area
 	/// are reset first because the same object may come back from an earlier life.
 	/// </summary>
 	public void Create(TYPE gtype) {
 		_type = gtype;
-        hasEffect = null;
+        addedEffect = null;
         _moveTime = 0;
 		gettingEffect = normalEffect;
 		(collider as SphereCollider).radius = normalRadius;
@@ -63,23 +63,23 @@ public class Star : MonoBehaviour {
 
 		gameObject.SetActive(true);
 
-		exSprite t = this.GetComponentInChildren<exSprite>();
-		if( t ) {
+		exSprite sprite = this.GetComponentInChildren<exSprite>();
+		if( sprite ) {
 			switch (_type) {
 				case TYPE.normal:
 				{
 					// Random.Range with ints excludes the maximum, so r is 0 to 7 and the sprite
 					// names run from jelly01 to jelly08.
 					int r = Random.Range(0,8);
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("jelly0"+(r+1)), false );
-					t.transform.localScale = new Vector3(0.007f,0.007f,0.007f);
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("jelly0"+(r+1)), false );
+					sprite.transform.localScale = new Vector3(0.007f,0.007f,0.007f);
 					_type = TYPE.normal;
 					break;
 				}
 				case TYPE.coin:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("item_gold"), false );
-					t.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("item_gold"), false );
+					sprite.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
 					GameObject star_shine = Instantiate(Resources.Load("eff_Jelly_Shine")) as GameObject;
 					star_shine.transform.position = this.transform.position;
 					AddEffect(star_shine);
@@ -87,8 +87,8 @@ public class Star : MonoBehaviour {
 				}
 				case TYPE.goldTicket:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("item_goldbar"), false );					
-					t.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("item_goldbar"), false );					
+					sprite.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
 					GameObject star_shine = Instantiate(Resources.Load("eff_Jelly_Shine")) as GameObject;
 					star_shine.transform.position = this.transform.position;
 					AddEffect(star_shine);
@@ -96,8 +96,8 @@ public class Star : MonoBehaviour {
 				}
 				case TYPE.shield:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("item_shield"), false );					
-					t.transform.localScale = new Vector3(0.008f,0.008f,0.008f);					
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("item_shield"), false );					
+					sprite.transform.localScale = new Vector3(0.008f,0.008f,0.008f);					
 					GameObject shield_shine = Instantiate(Resources.Load("eff_shield_item")) as GameObject;
 					AddEffect(shield_shine);
 					shield_shine.transform.localPosition = new Vector3(0,0,-0.001f);
@@ -105,22 +105,22 @@ public class Star : MonoBehaviour {
 				}
 				case TYPE.bigCandy:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("item_redbull"), false );
-					t.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("item_redbull"), false );
+					sprite.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
 					GameObject star_shine = Instantiate(Resources.Load("eff_Jelly_Shine")) as GameObject;
 					star_shine.transform.position = this.transform.position;
 					AddEffect(star_shine);
 					star_shine = Instantiate(Resources.Load("eff_item_light")) as GameObject;
 					star_shine.transform.position = this.transform.position;
-					// hasEffect was set by AddEffect just above, so the light is parented under
+					// addedEffect was set by AddEffect just above, so the light is parented under
 					// the shine and is destroyed together with it.
-					star_shine.transform.parent = hasEffect.transform;
+					star_shine.transform.parent = addedEffect.transform;
 					break;
 				}
 				case TYPE.smallCandy:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("item_yogurt"), false );
-					t.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("item_yogurt"), false );
+					sprite.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
 					GameObject star_shine = Instantiate(Resources.Load("eff_Jelly_Shine")) as GameObject;
 					star_shine.transform.position = this.transform.position;
 					AddEffect(star_shine);
@@ -128,8 +128,8 @@ public class Star : MonoBehaviour {
 				}
 				case TYPE.bearTicket:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("item_bear"), false );
-					t.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("item_bear"), false );
+					sprite.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
 					GameObject star_shine = Instantiate(Resources.Load("eff_Jelly_Shine")) as GameObject;
 					star_shine.transform.position = this.transform.position;
 					AddEffect(star_shine);
@@ -137,24 +137,24 @@ public class Star : MonoBehaviour {
 				}
 				case TYPE.obstacle:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("item_obstacle"), false );
-					t.transform.localScale = new Vector3(0.011f,0.011f,0.011f);					
-					(t.transform.parent.collider as SphereCollider).center = new Vector3(0.02f,-0.02f,0);
-					(t.transform.parent.collider as SphereCollider).radius = 0.23f;
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("item_obstacle"), false );
+					sprite.transform.localScale = new Vector3(0.011f,0.011f,0.011f);					
+					(sprite.transform.parent.collider as SphereCollider).center = new Vector3(0.02f,-0.02f,0);
+					(sprite.transform.parent.collider as SphereCollider).radius = 0.23f;
 					break;		
 				}
 				case TYPE.magnet:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("item_magnet"), false );
-					t.transform.localScale = new Vector3(0.011f,0.011f,0.011f);					
-					(t.transform.parent.collider as SphereCollider).radius = 0.23f;
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("item_magnet"), false );
+					sprite.transform.localScale = new Vector3(0.011f,0.011f,0.011f);					
+					(sprite.transform.parent.collider as SphereCollider).radius = 0.23f;
 					gettingEffect = Resources.Load("eff_magnet") as GameObject;
 					break;		
 				}
 				case TYPE.bearjelly:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("Bearjelly"), false );
-					t.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("Bearjelly"), false );
+					sprite.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
 					GameObject star_shine = Instantiate(Resources.Load("eff_Jelly_Shine")) as GameObject;
 					star_shine.transform.position = this.transform.position;
 					AddEffect(star_shine);
@@ -165,15 +165,15 @@ public class Star : MonoBehaviour {
 					// r is 0 to 6, so MainGame.feverAtlasName must hold at least seven names.
 					// rainbowIndex keeps the choice for later use.
 					int r = Random.Range(0,7);
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName(MainGame.feverAtlasName[r]), false );
-					t.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName(MainGame.feverAtlasName[r]), false );
+					sprite.transform.localScale = new Vector3(0.008f,0.008f,0.008f);						
 					rainbowIndex = r;
 					break;		
 				}
 				case TYPE.goldjelly:
 				{
-					t.SetSprite( t.atlas, t.atlas.GetIndexByName("jelly_gold"), false );
-					t.transform.localScale = new Vector3(0.007f,0.007f,0.007f);	
+					sprite.SetSprite( sprite.atlas, sprite.atlas.GetIndexByName("jelly_gold"), false );
+					sprite.transform.localScale = new Vector3(0.007f,0.007f,0.007f);	
 					GameObject star_shine = Instantiate(Resources.Load("eff_Jelly_Shine")) as GameObject;
 					star_shine.transform.position = this.transform.position;
 					AddEffect(star_shine);
@@ -201,7 +201,7 @@ public class Star : MonoBehaviour {
 	/// </summary>
 	public void AddEffect(GameObject obj) {
 		obj.transform.parent = this.transform;	
-		hasEffect = obj;
+		addedEffect = obj;
 	}
 	
 	public int Index
@@ -245,9 +245,9 @@ public class Star : MonoBehaviour {
 				{
 				case STATE.Dead:
 					this.gameObject.SetActive(false);
-					if( hasEffect != null ) {
-                        Destroy( hasEffect );
-						hasEffect = null;
+					if( addedEffect != null ) {
+                        Destroy( addedEffect );
+						addedEffect = null;
 					}
 					break;
 				default:

@@ -53,8 +53,8 @@ public class effHpUp : MonoBehaviour
     {
         // Projects the world point through the game camera to screen space, then back out through
         // the UI camera.
-        Vector3 temp = GameCamera.WorldToScreenPoint(pos);
-        pos = UICamera.ScreenToWorldPoint(temp);
+        Vector3 screenPos = GameCamera.WorldToScreenPoint(pos);
+        pos = UICamera.ScreenToWorldPoint(screenPos);
 
         eff_hpup[type].transform.localPosition = pos;
         eff_hpup[type].SetActive(true);
