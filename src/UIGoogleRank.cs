@@ -107,7 +107,7 @@ public class UIGoogleRank : MonoBehaviour {
 
 		// The score buffer is read from the activity instead of from data, which is only logged.
 		AndroidJavaObject buf = curActivity.Call<AndroidJavaObject>("getLeaderboardScoreBuffer");
-		if( (buf as AndroidJavaObject) == null ) {
+		if( buf == null ) {
 			Debug.LogError("leaderboardbuffer is null");
 			EndLoading();
 		}
@@ -115,26 +115,26 @@ public class UIGoogleRank : MonoBehaviour {
 			Debug.Log("RankCount "+buf.Call<int>("getCount") );
 			int count = buf.Call<int>("getCount");
 			for(int i = 0; i < count; i++) {
-				AndroidJavaObject t = buf.Call<AndroidJavaObject>("get", i);
-				string url = t.Call<string>("getScoreHolderIconImageUrl");
-				string displayname = t.Call<string>("getScoreHolderDisplayName");
-				long score = t.Call<long>("getRawScore");
-				RankInfo mi = new RankInfo();
+				AndroidJavaObject entry = buf.Call<AndroidJavaObject>("get", i);
+				string url = entry.Call<string>("getScoreHolderIconImageUrl");
+				string displayname = entry.Call<string>("getScoreHolderDisplayName");
+				long score = entry.Call<long>("getRawScore");
+				RankInfo rankInfo = new RankInfo();
 				// Raw scores are longs and are cast to int, so values above int.MaxValue would
 				// wrap.
-				mi.score = (int)score;
-				mi.fid = System.String.Empty;
-				mi.name = displayname;
+				rankInfo.score = (int)score;
+				rankInfo.fid = System.String.Empty;
+				rankInfo.name = displayname;
 
 				if( url != null )
 				{
-					mi.pic_square = url;
+					rankInfo.pic_square = url;
 				}
 				else
 				{
-					mi.pic_square = null;
+					rankInfo.pic_square = null;
 				}
-				userProfile.rankInfoList.Add(mi);
+				userProfile.rankInfoList.Add(rankInfo);
 			}
 			userProfile.SortRankInfo();
 			// Asks for the player's own rank. The reply in cbRequestMe is what builds the list.
@@ -150,22 +150,22 @@ public class UIGoogleRank : MonoBehaviour {
 		string displayname = ""+dicData["name"];
 		int score = System.Convert.ToInt32(dicData["score"]);
 		int rank = System.Convert.ToInt32(dicData["rank"]);
-		RankInfo mi = new RankInfo();
-		mi.score = score;
-		mi.fid = System.String.Empty;
-		mi.name = displayname;
+		RankInfo myInfo = new RankInfo();
+		myInfo.score = score;
+		myInfo.fid = System.String.Empty;
+		myInfo.name = displayname;
 		if( url != null )
 		{
-			mi.pic_square = url;
+			myInfo.pic_square = url;
 		}
 		else
 		{
-			mi.pic_square = null;
+			myInfo.pic_square = null;
 		}
 		
-		if( userProfile.BestScore < mi.score )
+		if( userProfile.BestScore < myInfo.score )
 		{
-			userProfile.BestScore = mi.score;
+			userProfile.BestScore = myInfo.score;
 			userProfile.SaveAllData();
 		}
 
@@ -173,7 +173,7 @@ public class UIGoogleRank : MonoBehaviour {
 		RankBar bar = go.GetComponent<RankBar>();
 		// The player's own bar comes first, with style 1 and the service's rank; the sorted top
 		// list follows with ranks starting at 1.
-		bar.Init(1, rank, mi );
+		bar.Init(1, rank, myInfo );
 		rankList.AddItem(go);
 
 		int i = 0;

@@ -325,13 +325,13 @@ public class UILogin : MonoBehaviour
         List<object> friendArray = (List<object>)dict["data"];
         for (int i = 0; i < friendArray.Count; i ++)
         {
-            Dictionary<string, object> temp = (Dictionary<string, object>)friendArray[i];
-            Dictionary<string, object> picture = (Dictionary<string, object>)((Dictionary<string, object>)temp["picture"])["data"];
-            if (temp.ContainsKey("installed") == true)
+            Dictionary<string, object> friend = (Dictionary<string, object>)friendArray[i];
+            Dictionary<string, object> picture = (Dictionary<string, object>)((Dictionary<string, object>)friend["picture"])["data"];
+            if (friend.ContainsKey("installed") == true)
             {
                 RankInfo user = new RankInfo();
-                user.fid = "" + temp["id"];
-                user.name = "" + temp["name"];
+                user.fid = "" + friend["id"];
+                user.name = "" + friend["name"];
 
                 if ((bool)picture["is_silhouette"] == true)
                 {

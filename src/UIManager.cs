@@ -57,7 +57,7 @@ public class UIManager : MonoBehaviour
         Gold.transform.position = new Vector3(rightUp.x - 70, rightUp.y - 68, -50);
         leftUp = UICamera.ScreenToWorldPoint(new Vector3(0, Screen.height, 1));
         timeGauge.transform.position = new Vector3(leftUp.x + 42, leftUp.y - 12, -50);
-        leftUp = UICamera.ScreenToWorldPoint(new Vector3((int)(Screen.width/2), Screen.height, 1));
+        leftUp = UICamera.ScreenToWorldPoint(new Vector3(Screen.width/2, Screen.height, 1));
         rainbowUI.transform.position = new Vector3(leftUp.x - 170, leftUp.y - 47, -50);
         btnPause.transform.position = new Vector3(rightUp.x - 10, rightUp.y - 10, -50);
         leftUp = UICamera.ScreenToWorldPoint(new Vector3(0, 0, 1));
@@ -124,7 +124,7 @@ public class UIManager : MonoBehaviour
 
     public void SetStage(int stage)
     {
-        stageNum.text = string.Empty + ((int)(stage / 10) + 1) + " - " + ((stage % 10)+ 1);
+        stageNum.text = string.Empty + ((stage / 10) + 1) + " - " + ((stage % 10)+ 1);
     }
 
     public void SetFever(int [] feverState)

@@ -154,7 +154,7 @@ public class UserProfile
 		return null;
 	}
 
-	public exAtlas GetLoaclizeAtlas()
+	public exAtlas GetLocalizeAtlas()
 	{
 		return Resources.Load("LocalizeAtlas_" + GlobalData.GetLocalCode()) as exAtlas;
 	}

@@ -19,7 +19,7 @@ public class exNumber : MonoBehaviour
 	
 	private exSprite[]	sprNums;
 	private int			maxSprNum;
-	private int			EvrPadding;
+	private int			avgWidth;
 	
 	private bool		isInit;
 	
@@ -37,14 +37,14 @@ public class exNumber : MonoBehaviour
 	public void Init()
 	{
 		int		i; float x = 0;
-		int		symbol;
+		int		direction;
 		
 		// Left anchors lay sprites out to the right (+1); every other anchor lays them out to the
 		// left (-1).
 		if (align == exPlane.Anchor.BotLeft || align == exPlane.Anchor.TopLeft || align == exPlane.Anchor.MidLeft)
-			symbol = 1;
+			direction = 1;
 		else
-			symbol = -1;
+			direction = -1;
 		
 		// One extra slot per three digits for commas, e.g. maxDigitNum 10 with comma gives 10 + 3
 		// = 13 sprites.
@@ -55,7 +55,7 @@ public class exNumber : MonoBehaviour
 		//SpriteList 구성
 		sprNums		= new exSprite[maxSprNum];
 		
-		EvrPadding	= 0;
+		avgWidth	= 0;
 		for (i = 0; i < maxSprNum; i++)
 		{
 			GameObject obj	= new GameObject("num" + i);
@@ -70,19 +70,19 @@ public class exNumber : MonoBehaviour
 			}
 			sprNums[i].SetSprite(numAtlas, numAtlas.GetIndexByName(imgName + subIndex), false);
 			
-			int w		= (int)(sprNums[i].GetCurrentElement().originalWidth) * symbol;
+			int w		= sprNums[i].GetCurrentElement().originalWidth * direction;
 			obj.transform.parent		= transform;
 			sprNums[i].anchor			= align;
 			obj.transform.localPosition	= new Vector3(x, 0, 0);
 			
 			x			+= w;
-			EvrPadding	+= w;
+			avgWidth	+= w;
 			
 			obj.layer	= gameObject.layer;
 		}
-		// i equals maxSprNum here, so it must be at least 1. EvrPadding is the signed average
+		// i equals maxSprNum here, so it must be at least 1. avgWidth is the signed average
 		// sprite width, used for centering.
-		EvrPadding	= EvrPadding / i;
+		avgWidth	= avgWidth / i;
 		
 		transform.localScale = new Vector3(size, size, size);
 		isInit = true;
@@ -148,7 +148,7 @@ public class exNumber : MonoBehaviour
 					sprNums[i].SetSprite(numAtlas, numAtlas.GetIndexByName(imgName + str[j]), false);
 					sprNums[i].transform.localPosition = new Vector3(x, 0, 0);
 					
-					int w = (int)(sprNums[i].GetCurrentElement().originalWidth) - offset;
+					int w = sprNums[i].GetCurrentElement().originalWidth - offset;
 					
 					if (isLeftAlign == true)
 						x += w;
@@ -167,7 +167,7 @@ public class exNumber : MonoBehaviour
 
 					sprNums[i].transform.localPosition = new Vector3(x, 0, 0);
 					
-					int w = (int)(sprNums[i].GetCurrentElement().originalWidth) - offset;
+					int w = sprNums[i].GetCurrentElement().originalWidth - offset;
 					
 					if (isLeftAlign == true)
 						x += w;
@@ -184,8 +184,8 @@ public class exNumber : MonoBehaviour
 		if (align == exPlane.Anchor.BotCenter || align == exPlane.Anchor.MidCenter || align == exPlane.Anchor.TopCenter)
 		{
 			// Re-lays the active sprites from the right half-width, e.g. totalWidth 60 and
-			// EvrPadding 20 start at x = 40. Integer division truncates odd widths.
-			x = totalWidth / 2 + EvrPadding / 2;
+			// avgWidth 20 start at x = 40. Integer division truncates odd widths.
+			x = totalWidth / 2 + avgWidth / 2;
 			
 			for (i = 0; i < activeNum; i++)
 			{
