@@ -68,7 +68,7 @@ public class UnityPlayerActivity
 		return all;
 	}
 
-	public LeaderboardBuffer getLeaderboardScoreBuffer() { return new LeaderboardBuffer(Scores()); }
+	public LeaderboardScoreBuffer getLeaderboardScoreBuffer() { return new LeaderboardScoreBuffer(Scores()); }
 
 	public void getUserRank(string id)
 	{
@@ -104,10 +104,10 @@ public class UnityPlayerActivity
 	}
 }
 
-public class LeaderboardBuffer
+public class LeaderboardScoreBuffer
 {
 	readonly List<LeaderboardScore> scores;
-	public LeaderboardBuffer(List<LeaderboardScore> scores) { this.scores = scores; }
+	public LeaderboardScoreBuffer(List<LeaderboardScore> scores) { this.scores = scores; }
 	public int getCount() { return scores.Count; }
 	public LeaderboardScore get(int i) { return scores[i]; }
 }
